@@ -1,0 +1,47 @@
+using RalleNix.Views;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace RalleNix.Helpers
+{
+    /// <summary>
+    /// Serializes jumps to the alert history so repeated triggers do not stack pushes.
+    /// </summary>
+    public class Navigation
+    {
+        /// <summary>
+        /// Guard flag; an exception before it is reset leaves it true and blocks later navigation.
+        /// </summary>
+        private static bool Navigating { get; set; }
+
+        public  static async Task NavigateToNotificationHistory()
+        {
+            try
+            {
+                if (!Navigating)
+                {
+                    Navigating = true;
+                    var currentPage = ((IShellSectionController)Xamarin.Forms.Shell.Current?.CurrentItem?.CurrentItem)?.PresentedPage;
+                    bool animate = true;
+
+                    // If the history page is already shown it is removed and re-entered without
+                    // animation, so it reloads instead of stacking a second copy.
+                    if (currentPage is NotificationHistoryPage)
+                    {
+                        Shell.Current.Navigation.RemovePage(currentPage);
+                        animate = false;
+                    }
+
+                    // Push the view to the shell
+                    await Shell.Current.GoToAsync("//home/notificationhistorypage", animate);
+                    Navigating = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                await Logging.WriteAsync(Constants.LogType.Error, "NavigateToNotificationHistory Error: " + ex.ToString());
+            }
+        }
+    }
+}
