@@ -4,6 +4,7 @@ namespace RalleNix.Droid {
     public partial class Resource {
         
         public partial class Styleable {
+            public static int[] ActionBar, ActionBarLayout, ActionMenuItemView, ActionMenuView, ActionMode, ActivityChooserView, ActivityNavigator, AlertDialog, AnimatedStateListDrawableCompat, AnimatedStateListDrawableItem, AnimatedStateListDrawableTransition, AppBarLayout, AppBarLayoutStates, AppBarLayout_Layout, AppCompatImageView, AppCompatSeekBar, AppCompatTextHelper, AppCompatTextView, AppCompatTheme, BackgroundStyle, Badge, BottomAppBar, BottomNavigationView, BottomSheetBehavior_Layout, ButtonBarLayout, CardView, CheckBoxPreference, Chip, ChipGroup, CollapsingToolbarLayout, CollapsingToolbarLayout_Layout, ColorStateListItem, CompoundButton, CoordinatorLayout, CoordinatorLayout_Layout, DialogPreference, DrawerArrowToggle, DrawerLayout, EditTextPreference, ExtendedFloatingActionButton, ExtendedFloatingActionButton_Behavior_Layout, FloatingActionButton, FloatingActionButton_Behavior_Layout, FlowLayout, FontFamily, FontFamilyFont, ForegroundLinearLayout, Fragment, FragmentContainerView, GradientColor, GradientColorItem, Insets, ItemsViewRendererTheme, LinearLayoutCompat, LinearLayoutCompat_Layout, ListPopupWindow, ListPreference, LoadingImageView, MaterialAlertDialog, MaterialAlertDialogTheme, MaterialAutoCompleteTextView, MaterialButton, MaterialButtonToggleGroup, MaterialCalendar, MaterialCalendarItem, MaterialCardView, MaterialCheckBox, MaterialRadioButton, MaterialShape, MaterialTextAppearance, MaterialTextView, MenuGroup, MenuItem, MenuView, MultiSelectListPreference, NavAction, NavArgument, NavDeepLink, NavGraphNavigator, NavHost, NavigationView, Navigator, NavInclude, PopupWindow, PopupWindowBackgroundState, Preference, PreferenceFragment, PreferenceFragmentCompat, PreferenceGroup, PreferenceImageView, PreferenceTheme, RangeSlider, RecycleListView, RecyclerView, ScrimInsetsFrameLayout, ScrollingViewBehavior_Layout, ScrollViewRendererTheme, SearchView, SeekBarPreference, ShapeableImageView, ShapeAppearance, SignInButton, Slider, Snackbar, SnackbarLayout, Spinner, StateListDrawable, StateListDrawableItem, SwipeRefreshLayout, SwitchCompat, SwitchMaterial, SwitchPreference, SwitchPreferenceCompat, TabItem, TabLayout, TextAppearance, TextInputEditText, TextInputLayout, ThemeEnforcement, Toolbar, Tooltip, View, ViewBackgroundHelper, ViewPager2, ViewStubCompat;
             
             static Styleable() {
                 ActionBar = new int[] {
@@ -1164,6 +1165,11 @@ namespace RalleNix.Droid {
             
             private Styleable() {
             }
+        }
+        
+        public partial class Mipmap {
+            
+            public const int icon = 2131558400;
         }
         
         public partial class Xml {

@@ -90,13 +90,12 @@ namespace RalleNix.Helpers
         public const string URL_BOS_FIND_YOUR_SUPERVISOR = "https://www.localgov.example/myneighborhood/";
         public const string URL_BOS_MEETING = "https://www.localgov.example/boardofsupervisors/about-board-meetings";
         public const string URL_BOS_SPEAKER = "https://www.localgov.example/bosclerk/speakers-form";
-
-        //Notifications
-        public const string URL_MOBILE_CONTENT_SERVER = "https://www.localgov.example/apps/MobileContentServer/Notifications/";
         #endregion
 
         #region SETTINGS
         
+        //Notifications
+        public static string URL_MOBILE_CONTENT_SERVER { get; set; } = "https://www.localgov.example/apps/MobileContentServer/Notifications/";
         /// <summary>
         /// Name of notification channel
         /// </summary>

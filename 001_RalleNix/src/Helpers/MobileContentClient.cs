@@ -43,7 +43,7 @@ namespace RalleNix.Helpers
                 // The date is sent with a 12-hour clock and a one-letter AM/PM marker, e.g. 3:05
                 // PM on 7 Mar 2021 becomes "2021030703 05P" without the space; the booleans go out
                 // as "True" or "False".
-                var uri = new Uri(string.Format($"https://www.portal.example/apps/MobileContentServer/Notifications/NotificationsSinceLastSync?lastUpdateDate={lastUpdated.ToString("yyyyMMddhhmmt")}&updateAlerts={updateAlerts.ToString()}&updateNews={updateNews.ToString()}&updateTest={updateTest.ToString()}", string.Empty));
+                var uri = new Uri(string.Format($"{Constants.URL_MOBILE_CONTENT_SERVER}NotificationsSinceLastSync?lastUpdateDate={lastUpdated.ToString("yyyyMMddhhmmt")}&updateAlerts={updateAlerts.ToString()}&updateNews={updateNews.ToString()}&updateTest={updateTest.ToString()}", string.Empty));
                 var response = await _client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
@@ -75,7 +75,7 @@ namespace RalleNix.Helpers
             
             try
             {
-                var uri = new Uri(string.Format($"https://www.portal.example/apps/MobileContentServer/Notifications/Get/{requestId}"));
+                var uri = new Uri(string.Format($"{Constants.URL_MOBILE_CONTENT_SERVER}Get/{requestId}"));
                 var response = await _client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
@@ -107,7 +107,7 @@ namespace RalleNix.Helpers
             {
                 Logging.Write(Constants.LogType.Info, $"Starting UploadLogItemsAsync");
 
-                var uri = new Uri(string.Format($"https://www.portal.example/apps/MobileContentServer/Notifications/UploadLog/"));
+                var uri = new Uri(string.Format($"{Constants.URL_MOBILE_CONTENT_SERVER}UploadLog/"));
 
                 List<LogItemUpload> logUploadItems = new List<LogItemUpload>();
                 LogItemUpload logUploadItem;

@@ -28,7 +28,7 @@ namespace RalleNix.ViewModels
         public string HtmlUrl
         {
             // Built from RequestId on each read.
-            get => "https://www.publicinfo.example/apps/MobileContentServer/Notifications/Details/" + NotificationReceived.RequestId;
+            get => Helpers.Constants.URL_MOBILE_CONTENT_SERVER + "Details/" + NotificationReceived.RequestId;
 
             set
             {

@@ -9,6 +9,7 @@ using RalleNix.Droid.Helpers;
 using RalleNix.Interfaces;
 using Async = System.Threading.Tasks.Task;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RalleNix.Droid.Dependencies.NotificationManager))]
 namespace RalleNix.Droid.Dependencies
 {
     public class NotificationManager : INotificationManager
@@ -48,7 +49,7 @@ namespace RalleNix.Droid.Dependencies
                 }
                 catch (Exception ex)
                 {
-                    Logging.Write(Constants.LogType.error, "RegisterDeviceForNotifications Error: " + ex);
+                    Logging.Write(Constants.LogType.Error, "RegisterDeviceForNotifications Error: " + ex);
                 }
             });
         }
@@ -62,22 +63,22 @@ namespace RalleNix.Droid.Dependencies
             }
             catch (Exception ex)
             {
-                Logging.Write(Constants.LogType.error, "UpdateNotificationsBadges Error: " + ex);
+                Logging.Write(Constants.LogType.Error, "UpdateNotificationsBadges Error: " + ex);
             }
         }
 
-        public void PlayNotificationSound(object obj)
+        public void PlayNotificationSound()
         {
             try
             {
-                // Plays the device's default notification sound. The argument is not used.
+                // Plays the device's default notification sound.
                 Android.Net.Uri notification = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
                 Ringtone r = RingtoneManager.GetRingtone(MainActivity.Instance.ApplicationContext, notification);
                 r.Play();
             }
             catch (Exception ex)
             {
-                Logging.Write(Constants.LogType.error, "PlayNotificationSound Error: " + ex);
+                Logging.Write(Constants.LogType.Error, "PlayNotificationSound Error: " + ex);
             }
         }
     }

@@ -4,6 +4,7 @@ using Android.Content.PM;
 using RalleNix.Interfaces;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RalleNix.Droid.Dependencies.SettingsInfo))]
 namespace RalleNix.Droid.Dependencies
 {
     public class SettingsInfo : ISettingsInfo

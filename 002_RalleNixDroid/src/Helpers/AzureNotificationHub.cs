@@ -27,15 +27,15 @@ namespace RalleNix.Droid.Helpers
                 Preferences.Set("pid", pid);
                 Preferences.Set("lastsync", lastsync);
 
-                Logging.Write(Constants.LogType.info, "RegisterNative successful.");
-                Logging.Write(Constants.LogType.info, "PID=" + pid);
-                Logging.Write(Constants.LogType.info, "lastsync=" + lastsync);
+                Logging.Write(Constants.LogType.Info, "RegisterNative successful.");
+                Logging.Write(Constants.LogType.Info, "PID=" + pid);
+                Logging.Write(Constants.LogType.Info, "lastsync=" + lastsync);
             }
             catch (Exception ex)
             {
                 // Failures are logged and swallowed, so the caller gets no error and the stored
                 // pid and lastsync stay as they were.
-                Logging.Write(Constants.LogType.error, "Register: error" + ex);
+                Logging.Write(Constants.LogType.Error, "Register: error" + ex);
             }
         }
 
@@ -54,7 +54,7 @@ namespace RalleNix.Droid.Helpers
             }
             catch (Exception ex)
             {
-                Logging.Write(Constants.LogType.error, "UnRegister: error" + ex);
+                Logging.Write(Constants.LogType.Error, "UnRegister: error" + ex);
             }
         }
     }

@@ -2,6 +2,7 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(RalleNix.AppShell), typeof(RalleNix.Droid.Renderers.CustomShellRenderer))]
 namespace RalleNix.Droid.Renderers
 {
     public class CustomShellItemRenderer : ShellItemRenderer

@@ -5,7 +5,9 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using RalleNix.CustomControls;
+using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(ExtendedViewCell), typeof(RalleNix.Droid.Renderers.ExtendedViewCellRenderer))]
 namespace RalleNix.Droid.Renderers
 {
     public class ExtendedViewCellRenderer : ViewCellRenderer
