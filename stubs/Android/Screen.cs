@@ -43,6 +43,7 @@ namespace Android.StandIn
         {
             app = application;
             shellRenderer = renderer;
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, "Xamarin.SendAlert");
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => alerts.Add(args));
         }
 
@@ -200,6 +201,8 @@ namespace Android.StandIn
             }
             if (Shell == null)
                 return nodes;
+            // A section's renderer makes its page from the content's template when it is shown.
+            ((IShellContentController)Shell.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent();
             Visit(CurrentPage, nodes);
             if (Shell.Navigation.ModalStack.Count == 0)
             {
@@ -274,6 +277,8 @@ namespace Android.StandIn
                     VisitCollection(collection, nodes);
                     break;
                 case ContentPage page:
+                    // The page has a renderer now, so what it deferred (its alerts) goes ahead.
+                    page.IsPlatformEnabled = true;
                     Visit(page.Content, nodes);
                     break;
                 case ILayoutController layout:
