@@ -27,10 +27,9 @@ namespace RalleNix.ViewModels
                 if (unreadNotificationCount != value)
                 {
                     unreadNotificationCount = value;
-                    // Convert.ToInt32 gives 0 for null, so "3" shows the badge while "0" or null
-                    // hide it. Non-numeric text throws FormatException after the field has already
-                    // changed.
-                    DisplayBadge = Convert.ToInt32(unreadNotificationCount) > 0 ? true : false;                    
+                    // Convert.ToInt32 gives 0 for null, so "3" or the capped "99+" show the badge
+                    // while "0" or null hide it.
+                    DisplayBadge = Convert.ToInt32(unreadNotificationCount?.TrimEnd('+')) > 0 ? true : false;                    
                     OnPropertyChanged(nameof(UnreadNotificationCount));
                     // Raised here because DisplayBadge has no notifying setter of its own.
                     OnPropertyChanged(nameof(DisplayBadge));
