@@ -44,6 +44,7 @@ namespace RalleNix.Views
                 // The first toggle ever made on this device flips the stored flag, so the
                 // permission alert is skipped for that one toggle only; later toggles show it
                 // whenever notifications are not permitted.
+                firstRegistration = false;
                 if (Preferences.Get("firstRegistration", true))
                 {
                     firstRegistration = true;
