@@ -77,6 +77,20 @@ namespace Android.StandIn
                 case "tap":
                     Phone.Do(() => Find(rest, n => n.Tap != null)?.Tap());
                     break;
+                case "taps":
+                    // Quick taps in a row, each its own touch, without waiting for the screen between them.
+                    var count = rest.Split(' ', 2);
+                    if (count.Length < 2 || !int.TryParse(count[0], out int times))
+                    {
+                        Phone.Print("usage: taps N TEXT");
+                        break;
+                    }
+                    Phone.Do(() =>
+                    {
+                        for (int i = 0; i < times; i++)
+                            Phone.Post(() => Find(count[1], n => n.Tap != null)?.Tap());
+                    });
+                    break;
                 case "menu":
                     var parts = rest.Split('|');
                     Phone.Do(() => ContextAction(parts[0].Trim(), parts.Length > 1 ? parts[1].Trim() : string.Empty));
@@ -102,12 +116,22 @@ namespace Android.StandIn
                         .ToDictionary(p => p.Key, p => p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText());
                     Phone.Push(data);
                     break;
+                case "notifications":
+                    // The app's switch in the phone's settings: the app goes to the background while
+                    // the user turns it, and resumes after.
+                    Phone.NotificationsEnabled = rest == "on";
+                    Phone.Do(() =>
+                    {
+                        app.SendSleep();
+                        app.SendResume();
+                    });
+                    break;
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
                     Phone.Do(() => { });
                     break;
                 default:
-                    Phone.Print($"unknown command: {verb} (tap, menu, pull, back, link, push, wait, quit)");
+                    Phone.Print($"unknown command: {verb} (tap, taps, menu, pull, back, link, push, notifications, wait, quit)");
                     return true;
             }
             Show();
