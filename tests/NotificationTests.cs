@@ -94,21 +94,15 @@ namespace RalleNix.Tests
         public void SyncWithNotificationsOffClearsPreferencesAndUnregisters()
         {
             var saved = SavePreferences();
-            var output = new StringWriter();
-            var before = Phone.Out;
             try
             {
                 Preferences.Set("alert", true);
                 Preferences.Set("news", true);
                 Preferences.Set("lastsync", DateTime.Now.AddMinutes(-10));
-                Phone.NotificationsEnabled = false;
                 var token = Preferences.Get("token", string.Empty);
                 Assert.NotEqual(string.Empty, token);
 
-                Phone.Out = output;
-                app.Run(() => Application.Current.SendResume());
-
-                Assert.Contains("hub: unregistered " + token, output.ToString());
+                Assert.Contains("hub: unregistered " + token, app.Do("notifications off"));
                 Assert.Equal(DateTime.MinValue, Preferences.Get("lastsync", DateTime.Now));
                 Assert.False(Preferences.Get("alert", true));
                 Assert.False(Preferences.Get("news", true));
@@ -116,8 +110,7 @@ namespace RalleNix.Tests
             }
             finally
             {
-                Phone.Out = before;
-                Phone.NotificationsEnabled = true;
+                app.Do("notifications on");
                 Restore(saved);
             }
         }
