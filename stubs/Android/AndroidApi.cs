@@ -165,13 +165,9 @@ namespace Android.App
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
             Id = id;
-            Name = name;
-            Importance = importance;
         }
 
         public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
     }
 
     public class Notification
@@ -184,8 +180,6 @@ namespace Android.App
     public class NotificationManager
     {
         public void CreateNotificationChannel(NotificationChannel channel) => Phone.Channels.Add(channel.Id);
-
-        public void Notify(int id, Notification notification) => Phone.PostNotification(notification);
     }
 }
 
@@ -249,8 +243,6 @@ namespace Android.Graphics
         public byte G { get; }
         public byte B { get; }
         public byte A { get; }
-
-        public static readonly Color Transparent = new Color(0, 0, 0, 0);
 
         public override string ToString() => $"#{A:X2}{R:X2}{G:X2}{B:X2}";
     }
