@@ -16,7 +16,6 @@ namespace RalleNix.Tests
     [Collection("app")]
     public class NotificationTests
     {
-        static readonly string[] Keys = { "alert", "news", "test", "lastsync", "pid" };
         readonly TheApp app;
 
         public NotificationTests(TheApp app)
@@ -35,18 +34,10 @@ namespace RalleNix.Tests
             return row;
         }
 
-        static Dictionary<string, string> SavePreferences() => Keys.ToDictionary(k => k, k => Preferences.Get(k, (string)null));
-
-        static void Restore(Dictionary<string, string> saved)
-        {
-            foreach (var pair in saved)
-                Preferences.Set(pair.Key, pair.Value);
-        }
-
         [Fact]
         public void PullStoresNewAlertsOnlyOncePlaysSoundAndShowsHistory()
         {
-            var saved = SavePreferences();
+            var saved = TheApp.SavePreferences();
             var file = File.ReadAllText(app.NotificationsFile);
             var id = Guid.NewGuid().ToString();
             string alert = "Flood alert " + id, news = "Fair news " + id;
@@ -86,14 +77,14 @@ namespace RalleNix.Tests
             finally
             {
                 File.WriteAllText(app.NotificationsFile, file);
-                Restore(saved);
+                TheApp.RestorePreferences(saved);
             }
         }
 
         [Fact]
         public void SyncWithNotificationsOffClearsPreferencesAndUnregisters()
         {
-            var saved = SavePreferences();
+            var saved = TheApp.SavePreferences();
             try
             {
                 Preferences.Set("alert", true);
@@ -111,7 +102,7 @@ namespace RalleNix.Tests
             finally
             {
                 app.Do("notifications on");
-                Restore(saved);
+                TheApp.RestorePreferences(saved);
             }
         }
 

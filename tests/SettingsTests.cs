@@ -14,7 +14,6 @@ namespace RalleNix.Tests
     [Collection("app")]
     public class SettingsTests
     {
-        static readonly string[] Keys = { "alert", "news", "test", "pid", "lastsync", "token", "firstRegistration" };
         const string Version = "Version: 1.0    Build: 1";
         readonly TheApp app;
 
@@ -26,7 +25,7 @@ namespace RalleNix.Tests
         [Fact]
         public void ChannelSwitchesRegisterWithAllChosenTagsAndUnregisterWithNone()
         {
-            var saved = Save();
+            var saved = TheApp.SavePreferences();
             try
             {
                 Choose(alert: false, news: false, test: false);
@@ -55,14 +54,14 @@ namespace RalleNix.Tests
             }
             finally
             {
-                Restore(saved);
+                TheApp.RestorePreferences(saved);
             }
         }
 
         [Fact]
         public void NotificationsOffForcesSwitchesOffAndAlertsAfterTheFirstRegistration()
         {
-            var saved = Save();
+            var saved = TheApp.SavePreferences();
             try
             {
                 Choose(alert: true, news: true, test: false);
@@ -86,7 +85,7 @@ namespace RalleNix.Tests
             finally
             {
                 Phone.NotificationsEnabled = true;
-                Restore(saved);
+                TheApp.RestorePreferences(saved);
             }
         }
 
@@ -109,7 +108,7 @@ namespace RalleNix.Tests
         [Fact]
         public void EmailInfoHoldsVersionBuildInstallIdAndPid()
         {
-            var saved = Save();
+            var saved = TheApp.SavePreferences();
             try
             {
                 Preferences.Set("pid", "pid-email-13");
@@ -126,14 +125,14 @@ namespace RalleNix.Tests
             }
             finally
             {
-                Restore(saved);
+                TheApp.RestorePreferences(saved);
             }
         }
 
         [Fact]
         public void UploadLogPostsRowsWithInstallIdAndPid()
         {
-            var saved = Save();
+            var saved = TheApp.SavePreferences();
             try
             {
                 var pid = "pid-upload-" + Guid.NewGuid().ToString("N");
@@ -151,14 +150,14 @@ namespace RalleNix.Tests
             }
             finally
             {
-                Restore(saved);
+                TheApp.RestorePreferences(saved);
             }
         }
 
         [Fact]
         public void NewTokenIsStoredAndRegisteredWithTheChosenTags()
         {
-            var saved = Save();
+            var saved = TheApp.SavePreferences();
             var output = new StringWriter();
             var before = Phone.Out;
             try
@@ -178,14 +177,14 @@ namespace RalleNix.Tests
             finally
             {
                 Phone.Out = before;
-                Restore(saved);
+                TheApp.RestorePreferences(saved);
             }
         }
 
         [Fact]
         public void PushedMessageIsStoredOnceRaisesTheBadgeAndShowsInTheTray()
         {
-            var saved = Save();
+            var saved = TheApp.SavePreferences();
             var notifications = File.ReadAllText(app.NotificationsFile);
             var id = "push-" + Guid.NewGuid().ToString("N");
             try
@@ -214,7 +213,7 @@ namespace RalleNix.Tests
             {
                 Phone.NotificationsEnabled = true;
                 File.WriteAllText(app.NotificationsFile, notifications);
-                Restore(saved);
+                TheApp.RestorePreferences(saved);
                 app.Home();
             }
         }
@@ -239,15 +238,6 @@ namespace RalleNix.Tests
             Preferences.Set("alert", alert);
             Preferences.Set("news", news);
             Preferences.Set("test", test);
-        }
-
-        static Dictionary<string, string> Save() =>
-            Keys.ToDictionary(k => k, k => Preferences.Get(k, (string)null));
-
-        static void Restore(Dictionary<string, string> saved)
-        {
-            foreach (var pair in saved)
-                Preferences.Set(pair.Key, pair.Value);
         }
     }
 }

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android.StandIn;
 using MobileContentServer;
 using RalleNix;
 using RalleNix.Helpers;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -60,6 +62,18 @@ namespace RalleNix.Tests
                 Shell.GoToAsync("//tabs/home", false);
             });
             return Capture(Phone.Screen.Show);
+        }
+
+        /// <summary>
+        /// The preferences that channel and registration tests change, as stored, to put back after.
+        /// </summary>
+        public static Dictionary<string, string> SavePreferences() =>
+            new[] { "alert", "news", "test", "pid", "lastsync", "token", "firstRegistration" }.ToDictionary(k => k, k => Preferences.Get(k, (string)null));
+
+        public static void RestorePreferences(Dictionary<string, string> saved)
+        {
+            foreach (var pair in saved)
+                Preferences.Set(pair.Key, pair.Value);
         }
 
         /// <summary>
