@@ -76,7 +76,9 @@ namespace MobileContentServer
 
         static async Task<T> ReadJson<T>(HttpRequest request)
         {
-            // The app's PUT sends no content type, so the body is always read as JSON here.
+            // As a JSON-binding server does, a body without a JSON content type is refused.
+            if (!request.HasJsonContentType())
+                return default;
             try { return await JsonSerializer.DeserializeAsync<T>(request.Body, Json); }
             catch (JsonException) { return default; }
         }

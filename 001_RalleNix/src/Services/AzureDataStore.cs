@@ -60,8 +60,6 @@ namespace RalleNix.Services
                 return false;
 
             var serializedItem = JsonConvert.SerializeObject(item);
-            // POST sends a JSON content type, while the PUT below sends the raw bytes with no
-            // content type.
             var byteContent = new StringContent(serializedItem, Encoding.UTF8, "application/json");
 
             var result = await client.PostAsync($"api/item", byteContent);
@@ -75,8 +73,7 @@ namespace RalleNix.Services
                 return false;
 
             var serializedItem = JsonConvert.SerializeObject(item);
-            var buffer = Encoding.UTF8.GetBytes(serializedItem);
-            var byteContent = new ByteArrayContent(buffer);
+            var byteContent = new StringContent(serializedItem, Encoding.UTF8, "application/json");
 
             var result = await client.PutAsync(new Uri($"api/item/{item.Id}", UriKind.Relative), byteContent);
 
