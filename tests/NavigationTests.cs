@@ -66,14 +66,23 @@ namespace RalleNix.Tests
                 ["Locations"] = "https://www.county.example/myneighborhood/",
                 ["Streaming"] = "https://www.county.example/cableconsumer/channel-16/government-television",
             };
+            var loads = new Dictionary<string, int>();
             app.Home();
             foreach (var tab in tabs)
             {
                 Assert.Contains("web " + tab.Value, app.Do("tap " + tab.Key));
+                var name = tab.Key;
+                loads[name] = 0;
+                ((WebPage)app.Shell.CurrentPage).FindByName<WebView>("WebViewControl").Navigating += (sender, e) => loads[name]++;
                 Assert.Contains("web https://elsewhere.example/" + tab.Key, app.Do("link https://elsewhere.example/" + tab.Key));
             }
             foreach (var tab in tabs)
+            {
+                loads[tab.Key] = 0;
                 Assert.Contains("web " + tab.Value + "\n", app.Do("tap " + tab.Key));
+                // Reloaded once on the way in, not again when the page appears.
+                Assert.Equal(1, loads[tab.Key]);
+            }
         }
 
         [Fact]

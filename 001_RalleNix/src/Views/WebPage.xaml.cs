@@ -76,7 +76,7 @@ namespace RalleNix.Views
             { baseUrl = Url; }
             // Reassigns only when the source differs, so reappearing does not restart a page
             // already showing the base address.
-            if (WebViewControl.Source?.ToString() != baseUrl )
+            if ((WebViewControl.Source as UrlWebViewSource)?.Url != baseUrl )
             {
                 WebViewControl.Source = baseUrl;
             }
