@@ -73,6 +73,14 @@ namespace RalleNix.Tests
 
                 Assert.DoesNotContain("sound: ", screen);
                 Assert.Single(App.Database.GetItemsAsync().Result, n => n.RequestId == "a-" + id);
+
+                // A failed fetch of the list keeps the baseline, so the next pass asks for the same
+                // range again.
+                var server = Constants.URL_MOBILE_CONTENT_SERVER;
+                Preferences.Set("lastsync", baseline);
+                Constants.URL_MOBILE_CONTENT_SERVER = server + "down/";
+                try { app.Do("pull"); } finally { Constants.URL_MOBILE_CONTENT_SERVER = server; }
+                Assert.Equal(baseline, Preferences.Get("lastsync", DateTime.MinValue));
             }
             finally
             {

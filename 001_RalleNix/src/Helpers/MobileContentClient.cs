@@ -31,8 +31,8 @@ namespace RalleNix.Helpers
         }
 
         /// <summary>
-        /// Never throws; on a non-success status or any exception it logs and returns an empty
-        /// list.
+        /// Never throws; on a non-success status or any exception it logs and returns null, so a
+        /// failed request is not taken for an empty list.
         /// </summary>
         public async Task<List<string>> GetRequestIdsAsync(DateTime lastUpdated, bool updateAlerts, bool updateNews, bool updateTest)
         {
@@ -48,18 +48,20 @@ namespace RalleNix.Helpers
                 if (response.IsSuccessStatusCode)
                 {
                     string content = await response.Content.ReadAsStringAsync();
-                    // A body of "null" deserializes to null, and callers read Count on the result.
+                    // A body of "null" deserializes to null, which callers take as a failure.
                     RequestIds = JsonConvert.DeserializeObject<List<string>>(content);
                 }
                 else
                 {
                     Logging.Write(Constants.LogType.Error, $"GetRequestIdsAsync: response={response.StatusCode.ToString()}");
+                    RequestIds = null;
                 }
                     
             }
             catch(Exception ex)
             {
                 Logging.Write(Constants.LogType.Error, $"GetRequestIdsAsync: ex={ex.ToString()}");
+                RequestIds = null;
             }
 
             return RequestIds;

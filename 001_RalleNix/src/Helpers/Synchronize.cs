@@ -107,8 +107,8 @@ namespace RalleNix.Helpers
          }
 
         /// <summary>
-        /// Returns true once the whole list is processed even when none was new; false only if an
-        /// exception escapes.
+        /// Returns true once the whole list is processed even when none was new; false if the list
+        /// could not be fetched, or an exception escapes.
         /// </summary>
         public async Task<bool> NotificationTask(DateTime lastSync, bool calledFromPulldown)
         {
@@ -124,6 +124,10 @@ namespace RalleNix.Helpers
 
                 requestIds = await notificationService.GetRequestIdsAsync(lastSync, Preferences.Get("alert", false), 
                     Preferences.Get("news", false), Preferences.Get("test", false));
+                if (requestIds == null)
+                {
+                    return false;
+                }
 
                 notificationsRead = requestIds.Count;
                 foreach (var requestId in requestIds)
