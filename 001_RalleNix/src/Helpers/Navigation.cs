@@ -11,7 +11,7 @@ namespace RalleNix.Helpers
     public class Navigation
     {
         /// <summary>
-        /// Guard flag; an exception before it is reset leaves it true and blocks later navigation.
+        /// Guard flag; reset after the navigation ends, or fails.
         /// </summary>
         private static bool Navigating { get; set; }
 
@@ -40,6 +40,7 @@ namespace RalleNix.Helpers
             }
             catch (Exception ex)
             {
+                Navigating = false;
                 await Logging.WriteAsync(Constants.LogType.Error, "NavigateToNotificationHistory Error: " + ex.ToString());
             }
         }

@@ -18,9 +18,9 @@ namespace RalleNix.Helpers
             {
                 await task.ConfigureAwait(returnToCallingContext);
             }
-            catch (Exception ex) when (onException != null)
+            catch (Exception ex)
             {
-                onException(ex);
+                onException?.Invoke(ex);
             }
         }
     }

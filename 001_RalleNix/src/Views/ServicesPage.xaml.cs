@@ -18,9 +18,8 @@ namespace RalleNix.Views
     protected override void OnAppearing()
     {
       base.OnAppearing();
-      // MainDisplayInfo.Height is in physical pixels, not device-independent units, so the list's
-      // requested height exceeds the screen on high-density displays.
-      cvServices.HeightRequest = DeviceDisplay.MainDisplayInfo.Height;
+      // MainDisplayInfo.Height is in physical pixels; divided by Density it gives device-independent units.
+      cvServices.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density;
     }
 
     /// <summary>

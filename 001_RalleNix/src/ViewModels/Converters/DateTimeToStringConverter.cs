@@ -22,22 +22,21 @@ namespace RalleNix.ViewModels.Converters
             if (difference.TotalSeconds < 1) return "Just now";
 
             // less than 1 minute
-            if (difference.TotalSeconds < 60) return string.Format("{0:0} seconds ago", difference.TotalSeconds);
+            if (difference.TotalSeconds < 60) return string.Format("{0:0} seconds ago", (int)difference.TotalSeconds);
 
-            // Format "0" rounds, so 70 seconds shows "1 minute ago".
-            if (difference.TotalMinutes < 2) return string.Format("{0:0} minute ago", difference.TotalMinutes);
+            // Whole units, truncated, so 70 seconds and 119 seconds both show "1 minute ago".
+            if (difference.TotalMinutes < 2) return string.Format("{0:0} minute ago", (int)difference.TotalMinutes);
 
             // less than 60 minutes
-            if (difference.TotalMinutes < 60) return string.Format("{0:0} minutes ago", difference.TotalMinutes);
+            if (difference.TotalMinutes < 60) return string.Format("{0:0} minutes ago", (int)difference.TotalMinutes);
 
-            if (difference.TotalHours < 2) return string.Format("{0:0} hour ago", difference.TotalHours);
+            if (difference.TotalHours < 2) return string.Format("{0:0} hour ago", (int)difference.TotalHours);
 
-            if (difference.TotalHours < 24) return string.Format("{0:0} hours ago", difference.TotalHours);
+            if (difference.TotalHours < 24) return string.Format("{0:0} hours ago", (int)difference.TotalHours);
 
-            if (difference.TotalDays < 2) return string.Format("{0:0} day ago", difference.TotalDays);
+            if (difference.TotalDays < 2) return string.Format("{0:0} day ago", (int)difference.TotalDays);
 
-            // Uses whole Days, truncating: 2 days 20 hours shows "2 days ago", while the earlier
-            // branches round.
+            // Uses whole Days, truncating: 2 days 20 hours shows "2 days ago".
             return string.Format("{0:0} days ago", difference.Days);
         }
 
