@@ -7,7 +7,7 @@ using Xamarin.Essentials;
 using RalleNix.Helpers;
 using RalleNix.Droid.Helpers;
 using RalleNix.Interfaces;
-using Async = System.Threading.Tasks.Task;
+using System.Threading.Tasks;
 
 [assembly: Xamarin.Forms.Dependency(typeof(RalleNix.Droid.Dependencies.NotificationManager))]
 namespace RalleNix.Droid.Dependencies
@@ -18,11 +18,10 @@ namespace RalleNix.Droid.Dependencies
         {
             // This reflects the app's notification switch in system settings, not a runtime
             // permission prompt.
-            var permitted = NotificationManagerCompat.From(Android.App.Application.Context).AreNotificationsEnabled();
-            return permitted;
+            return NotificationManagerCompat.From(Android.App.Application.Context).AreNotificationsEnabled();
         }
 
-        public async Async RegisterDeviceForNotifications(string token, string[] tags)
+        public async Task RegisterDeviceForNotifications(string token, string[] tags)
         {
             // An empty token falls back to the stored "token" preference. A null token is not
             // empty and passes through unchanged.
@@ -32,7 +31,7 @@ namespace RalleNix.Droid.Dependencies
             }
 
             // The hub calls are synchronous, so Task.Run keeps them off the caller's thread.
-            await Async.Run(() =>
+            await Task.Run(() =>
             {
                 try
                 {

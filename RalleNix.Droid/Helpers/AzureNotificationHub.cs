@@ -20,7 +20,7 @@ namespace RalleNix.Droid.Helpers
                 // PNS handle.
                 var registration = hub.Register(token, tags);
                 var pid = registration.PNSHandle;
-                var tRegistration = hub.RegisterTemplate(pid, ANDROID_TEMPLATE_NAME, Constants.FCMTemplateBody, tags);
+                hub.RegisterTemplate(pid, ANDROID_TEMPLATE_NAME, Constants.FCMTemplateBody, tags);
 
                 var lastsync = DateTime.Now;
                 // SettingsInfo.GetPID reads this "pid" value back.

@@ -6,8 +6,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Net;
 
-using Async = System.Threading.Tasks.Task;
-
 namespace RalleNix.Droid.Helpers
 {
     class Utilities
@@ -18,7 +16,7 @@ namespace RalleNix.Droid.Helpers
             // "<b>x</b>" matches but "<br>" alone does not. Without Singleline, a pair split
             // across lines does not match.
             Regex r = new Regex("<\\s*([^ >]+)[^>]*>.*?<\\s*/\\s*\\1\\s*>");
-            return (r.IsMatch(text));
+            return r.IsMatch(text);
         }
     }
 }
