@@ -25,7 +25,7 @@ namespace RalleNix.Data
 
         private static readonly Lazy<SQLiteAsyncConnection> lazyInitializer = new Lazy<SQLiteAsyncConnection>(() =>
         {
-            return new SQLiteAsyncConnection(Constants.DatabasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.SharedCache);
+            return new SQLiteAsyncConnection(Constants.DatabasePath, Constants.Flags);
         });
 
         static bool initialized = false;
@@ -140,14 +140,14 @@ namespace RalleNix.Data
         {
             // Timestamps compare as text, so this holds only if they are stored as ISO 8601 UTC
             // strings of the same shape.
-            return await Database.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM [LogItem] WHERE [Timestamp] < ?", (DateTime.Now.ToUniversalTime()).AddDays(Constants.DatabaseCleaningDaysRetained * -1).ToString("o"));
+            return await Database.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM [LogItem] WHERE [Timestamp] < ?", DateTime.Now.ToUniversalTime().AddDays(Constants.DatabaseCleaningDaysRetained * -1).ToString("o"));
         }
 
         public async Task CleanLog()
         {
             // Removes log rows older than the retention days, e.g. with 30 anything stamped before
             // now minus 30 days UTC.
-            await Database.ExecuteAsync("DELETE FROM [LogItem] WHERE [Timestamp] < ?", (DateTime.Now.ToUniversalTime()).AddDays(Constants.DatabaseCleaningDaysRetained * -1).ToString("o"));
+            await Database.ExecuteAsync("DELETE FROM [LogItem] WHERE [Timestamp] < ?", DateTime.Now.ToUniversalTime().AddDays(Constants.DatabaseCleaningDaysRetained * -1).ToString("o"));
         }
 
 

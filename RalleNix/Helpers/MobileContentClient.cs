@@ -43,7 +43,7 @@ namespace RalleNix.Helpers
                 // The date is sent with a 12-hour clock and a one-letter AM/PM marker, e.g. 3:05
                 // PM on 7 Mar 2021 becomes "2021030703 05P" without the space; the booleans go out
                 // as "True" or "False".
-                var uri = new Uri(string.Format($"{Constants.URL_MOBILE_CONTENT_SERVER}NotificationsSinceLastSync?lastUpdateDate={lastUpdated.ToString("yyyyMMddhhmmt")}&updateAlerts={updateAlerts.ToString()}&updateNews={updateNews.ToString()}&updateTest={updateTest.ToString()}", string.Empty));
+                var uri = new Uri($"{Constants.URL_MOBILE_CONTENT_SERVER}NotificationsSinceLastSync?lastUpdateDate={lastUpdated.ToString("yyyyMMddhhmmt")}&updateAlerts={updateAlerts.ToString()}&updateNews={updateNews.ToString()}&updateTest={updateTest.ToString()}");
                 var response = await _client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
@@ -77,7 +77,7 @@ namespace RalleNix.Helpers
             
             try
             {
-                var uri = new Uri(string.Format($"{Constants.URL_MOBILE_CONTENT_SERVER}Get/{requestId}"));
+                var uri = new Uri($"{Constants.URL_MOBILE_CONTENT_SERVER}Get/{requestId}");
                 var response = await _client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
@@ -109,7 +109,7 @@ namespace RalleNix.Helpers
             {
                 Logging.Write(Constants.LogType.Info, $"Starting UploadLogItemsAsync");
 
-                var uri = new Uri(string.Format($"{Constants.URL_MOBILE_CONTENT_SERVER}UploadLog/"));
+                var uri = new Uri($"{Constants.URL_MOBILE_CONTENT_SERVER}UploadLog/");
 
                 List<LogItemUpload> logUploadItems = new List<LogItemUpload>();
                 LogItemUpload logUploadItem;
@@ -126,7 +126,7 @@ namespace RalleNix.Helpers
                         Timestamp = logItem.Timestamp,
                         Type = logItem.Type,
                         Message = logItem.Message,
-                        Uploaded = (DateTime.Now.ToUniversalTime()).ToString("o")
+                        Uploaded = DateTime.Now.ToUniversalTime().ToString("o")
                     };
 
                     logUploadItems.Add(logUploadItem);
@@ -134,8 +134,7 @@ namespace RalleNix.Helpers
 
                 var content = new StringContent(JsonConvert.SerializeObject(logUploadItems), Encoding.UTF8, "application/json");
 
-                HttpResponseMessage response = null;
-                response = await _client.PostAsync(uri, content);
+                HttpResponseMessage response = await _client.PostAsync(uri, content);
 
                 if (response.IsSuccessStatusCode)
                 {

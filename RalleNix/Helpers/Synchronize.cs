@@ -120,9 +120,7 @@ namespace RalleNix.Helpers
                 int notificationsStored = 0;
 
                 notificationService = new MobileContentClient();
-                var requestIds = new System.Collections.Generic.List<string>();
-
-                requestIds = await notificationService.GetRequestIdsAsync(lastSync, Preferences.Get("alert", false), 
+                var requestIds = await notificationService.GetRequestIdsAsync(lastSync, Preferences.Get("alert", false), 
                     Preferences.Get("news", false), Preferences.Get("test", false));
                 if (requestIds == null)
                 {
@@ -142,7 +140,7 @@ namespace RalleNix.Helpers
 
                         var notificationReceived = new NotificationReceived()
                         {
-                            ChannelId = Convert.ToInt32(notification.ChannelID),
+                            ChannelId = notification.ChannelID,
                             Content = notification.Content,
                             IsDeleted = false,
                             IsHtml = Utilities.IsHtml(notification.Content),

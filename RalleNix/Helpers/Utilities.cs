@@ -14,7 +14,7 @@ namespace RalleNix.Helpers
         /// </summary>
         public static bool IsHtml(string text)
         {
-            var regex = new System.Text.RegularExpressions.Regex(@"<\s*([^ >]+)[^>]*>.*?<\s*/\s*\1\s*>");
+            var regex = new Regex(@"<\s*([^ >]+)[^>]*>.*?<\s*/\s*\1\s*>");
             // Throws on null text.
             return regex.IsMatch(text);
         }

@@ -29,7 +29,7 @@ namespace RalleNix.ViewModels
                     unreadNotificationCount = value;
                     // Convert.ToInt32 gives 0 for null, so "3" or the capped "99+" show the badge
                     // while "0" or null hide it.
-                    DisplayBadge = Convert.ToInt32(unreadNotificationCount?.TrimEnd('+')) > 0 ? true : false;                    
+                    DisplayBadge = Convert.ToInt32(unreadNotificationCount?.TrimEnd('+')) > 0;                    
                     OnPropertyChanged(nameof(UnreadNotificationCount));
                     // Raised here because DisplayBadge has no notifying setter of its own.
                     OnPropertyChanged(nameof(DisplayBadge));

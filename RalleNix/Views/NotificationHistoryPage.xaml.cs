@@ -51,7 +51,7 @@ namespace RalleNix.Views
 
         async void Delete_Clicked(object sender, EventArgs e)
         {
-            var item = ((MenuItem)sender);
+            var item = (MenuItem)sender;
             var notification = (NotificationReceived)item.CommandParameter;
 
            await viewModel.DeleteNotification(notification);
@@ -61,7 +61,7 @@ namespace RalleNix.Views
 
         async void MarkUnread_Clicked(object sender, EventArgs e)
         {
-            var item = ((MenuItem)sender);
+            var item = (MenuItem)sender;
             var notification = (NotificationReceived)item.CommandParameter;
            await viewModel.MarkNotificationUnread(notification);
            await viewModel.UpdateNotifications();
