@@ -54,7 +54,7 @@ namespace RalleNix.Views
 
         private void Initialize()
         {
-            WebViewControl.NavigateEvent += new CustomWebView.NavigateDel(ToggleActivityIndicator);
+            WebViewControl.NavigateEvent += ToggleActivityIndicator;
             // Spinner toggling from Navigating/Navigated is wired only on Android; elsewhere only
             // NavigateEvent drives it.
             if (Xamarin.Forms.Device.RuntimePlatform == "Android")
@@ -66,7 +66,7 @@ namespace RalleNix.Views
 
             if (!subscribed)
             {
-                SubScribe();
+                Subscribe();
             }
         }
 
@@ -101,7 +101,7 @@ namespace RalleNix.Views
             activity.IsVisible= state;
         }
 
-        private void SubScribe()
+        private void Subscribe()
         {
             Logging.Write(Constants.LogType.Info, string.Format("Subscribe: call stack={0}", new System.Diagnostics.StackTrace()));
             // Any sender can post "ReloadBaseURL"; nothing happens until a base address is

@@ -16,10 +16,10 @@ namespace RalleNix.ViewModels.Commands
         public async void Execute(object parameter)
         {
             inProgress = true;
-            MobileContentClient m = new MobileContentClient();
+            MobileContentClient client = new MobileContentClient();
             // The upload call is not awaited, so the flag clears once the read completes and not
             // when the upload ends.
-            m.UploadLogItemsAsync(await App.Database.GetLogItemsAsync());
+            client.UploadLogItemsAsync(await App.Database.GetLogItemsAsync());
             inProgress = false;
         }
 
